@@ -86,7 +86,7 @@ public class NortadexButton : MonoBehaviour
         }
         else
         {
-            if (!button.enabled)
+            if (!button.enabled && !IsInvoking("enableButton"))
             {
                 button.enabled = true;
             }
