@@ -37,7 +37,8 @@ public class JobTests
     {
         Assert.NotEqual(new FileInfo("/proc/1/ns/mnt").LinkTarget, new FileInfo("/proc/self/ns/mnt").LinkTarget);
         var dir = Directory.CreateTempSubdirectory().FullName;
-        Process.Start("socat", $"pty,raw,echo=0,link={dir}/program pty,raw,echo=0,link={dir}/detector");
+        var socat = Process.Start("socat", $"pty,raw,echo=0,link={dir}/program pty,raw,echo=0,link={dir}/detector");
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => socat.Kill();
         while (!File.Exists(dir + "/program") || !File.Exists(dir + "/detector"))
         {
             Thread.Sleep(10);
