@@ -168,7 +168,7 @@ public static class IRwinScene
         AddTexts(prefabs, "comMessagePrefab");
         AddButton<NortadexComButton>("COM", prefabs, "connectToComPort");
 
-        // The fields whose names differ from the GameObjects' they take.
+        // Fields named unlike their GameObjects.
         foreach (var alias in ("iML=MessageListener iIM=IrwinMonitor alarmAudioSource=IrwinMonitor iAlwaysOnTop=AlwaysOnTop " +
             "nortadexAlarm=alarm logButton=Log UI_Settings_Image=Settings UI_Sound_State_Muted=Mute UI_Sound_State_Active=Unmute " +
             "inputField=InputField comButtonPrefab=COM").Split(' '))

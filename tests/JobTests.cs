@@ -11,8 +11,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// A test for each job of ../shared/JOBS.md, then the rules they rest on. The test holds the detector's end of a socat pty
-// pair whose program end stands over /dev/ttyS0 in the test host's private mount namespace (tests/private-namespace).
+// A test for each job of ../shared/JOBS.md, then the rules. The test holds the detector's end of a socat pty pair whose
+// program end stands over /dev/ttyS0 in the test host's private mount namespace.
 public class JobTests
 {
     const string Normal = "ABG,2.5,1,1,3.1,1,0.04,1,87,0,0,0,0,0,50,3,52.09,5.12";
@@ -251,6 +251,9 @@ public class JobTests
         Assert.True(Find("buttonCanvas").activeSelf);
         Assert.Equal(0, GetWindowLong(IntPtr.Zero, -20));
         Assert.Equal(84, Find("valuesGO").transform.localPosition.y);
+        Report(Normal);
+        Frames(0.3f);
+        Assert.Equal(0, Find("valuesGO").transform.localPosition.y);
         Click("Settings");
         Assert.True(Find("settingsScreen").activeSelf);
     }
