@@ -175,7 +175,7 @@ public static class IRwinScene
         {
             named[alias.Split('=')[0]] = named[alias.Split('=')[1]];
         }
-        foreach (var behaviour in named.Values.Select(go => go.GetComponent<MonoBehaviour>()).Where(behaviour => behaviour != null))
+        foreach (var behaviour in named.Values.Distinct().Select(go => go.GetComponent<MonoBehaviour>()).Where(behaviour => behaviour != null))
         {
             Wire(behaviour);
         }
