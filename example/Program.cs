@@ -1,5 +1,4 @@
-// Does the Unity player's part, and no more: builds the scene as the Unity scene wires it, runs the player loop in real
-// time and, between frames, takes the commands of README.md.
+// Does the Unity player's part: builds the scene, runs the player loop in real time and takes README.md's commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;

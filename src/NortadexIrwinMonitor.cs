@@ -89,9 +89,9 @@ public class NortadexIrwinMonitor : MonoBehaviour
             UI_ch4_Value_Text.text = ch4_val;
             UI_ch4_max_val.text = ch4_max_val;
 
+            UI_ch4_Unit_Text.enabled = true;
             if (ch4_unit)
             {
-                UI_ch4_Unit_Text.enabled = true;
                 UI_ch4_Unit_Text.text = "PPM";
             }
             else

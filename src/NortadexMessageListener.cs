@@ -181,7 +181,7 @@ public class NortadexMessageListener : MonoBehaviour
             mode = "-";
         }
         
-        var entry = datetime + ";" + gpsStatus + ";-;" + iIM.latitude + ";" + iIM.longitude + ";-;" + mode + ";" + iIM.UI_ch4_Value_Text.text + ";" + iIM.UI_ch4_Unit_Text.text + ";-;-;-;-;-;";
+        var entry = datetime + ";" + gpsStatus + ";-;" + iIM.latitude + ";" + iIM.longitude + ";-;" + mode + ";" + iIM.ch4_val + ";" + (iIM.ch4_unit ? "PPM" : "vol%") + ";-;-;-;-;-;";
     
         if(commaInsteadOfDotToggle.isOn)
         {

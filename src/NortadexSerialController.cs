@@ -127,6 +127,7 @@ public class NortadexSerialController : MonoBehaviour
             if (serialPort == port)
             {
                 serialPort = null;
+                port.Close();
                 mainThreadActions.Enqueue(() => messageListener.SendMessage("OnConnectionEvent", false));
             }
         }

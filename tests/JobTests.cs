@@ -11,8 +11,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// A test for each job of ../shared/JOBS.md, then the rules. The test holds the detector's end of a socat pty pair whose
-// program end stands over /dev/ttyS0 in the test host's private mount namespace.
+// A test for each job of ../shared/JOBS.md, then the rules. The detector is a socat pty pair whose program end stands
+// over /dev/ttyS0 in the test host's private mount namespace.
 public class JobTests
 {
     const string Normal = "ABG,2.5,1,1,3.1,1,0.04,1,87,0,0,0,0,0,50,3,52.09,5.12";
@@ -203,14 +203,14 @@ public class JobTests
         Click("Log");
         foreach (var gps in "0123")
         {
-            Report((gps == '1' ? "BLC" : "ABG") + Normal.Substring(3).Replace(",3,52", "," + gps + ",52"));
+            Report((gps == '1' ? "BLC" : "ABG") + Normal.Substring(3).Replace(",3,52", "," + gps + ",52").Replace("2.5", gps + ".5"));
             listener.commaInsteadOfDotToggle.isOn = false;
         }
         Click("Log");
         Assert.Equal("start logging", Find("Log").GetComponent<Image>().sprite.name);
-        var lines = File.ReadAllLines(listener.logFileName).Select(line => string.Join(";", line.Split(';').Skip(2).Take(6)));
-        Assert.Equal(new[] { "GPS Status;Sat.;Lat;Long;Alt;Mode", "NOGPS;-;52,09;5,12;-;ABOVE GROUND", "NOFIX;-;52.09;5.12;-;-",
-            "FIX2D;-;52.09;5.12;-;ABOVE GROUND", "FIX3D;-;52.09;5.12;-;ABOVE GROUND" }, lines);
+        var lines = File.ReadAllLines(listener.logFileName).Select(line => string.Join(";", line.Split(';').Skip(2).Take(8)));
+        Assert.Equal(new[] { "GPS Status;Sat.;Lat;Long;Alt;Mode;CH4;", "NOGPS;-;52,09;5,12;-;ABOVE GROUND;0,5;PPM",
+            "NOFIX;-;52.09;5.12;-;-;1.5;PPM", "FIX2D;-;52.09;5.12;-;ABOVE GROUND;2.5;PPM", "FIX3D;-;52.09;5.12;-;ABOVE GROUND;3.5;PPM" }, lines);
 
         File.Delete(listener.logFileName);
         Click("Log");
@@ -276,12 +276,12 @@ public class JobTests
         Assert.Equal("2.5", monitor.UI_ch4_Value_Text.text);
         Assert.Equal(0, monitor.alarm_state);
         Assert.Equal(monitor.blackColor, monitor.UI_ch4_Value_Text.color);
-        Report("BLC,1.2,0,0,1.3,0,0.04,1,87,0,0,0,1,0,50,3,52.09,5.12");
-        Assert.Equal("vol% vol% settings red", string.Join(" ", monitor.UI_ch4_Unit_Text.text, monitor.UI_ch4_max_unit.text,
-            monitor.UI_Settings_Image.sprite.name));
-        Assert.Equal(monitor.redColor, monitor.UI_ch4_Value_Text.color);
         Report("ERR" + Normal.Substring(3));
         Assert.Equal("X", monitor.UI_ch4_Value_Text.text);
         Assert.False(monitor.UI_ch4_Unit_Text.enabled);
+        Report("BLC,1.2,0,0,1.3,0,0.04,1,87,0,0,0,1,0,50,3,52.09,5.12");
+        Assert.Equal("vol% True vol% settings red", string.Join(" ", monitor.UI_ch4_Unit_Text.text, monitor.UI_ch4_Unit_Text.enabled,
+            monitor.UI_ch4_max_unit.text, monitor.UI_Settings_Image.sprite.name));
+        Assert.Equal(monitor.redColor, monitor.UI_ch4_Value_Text.color);
     }
 }
