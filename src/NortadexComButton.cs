@@ -8,7 +8,7 @@ public class NortadexComButton : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        iSC = (NortadexSerialController)FindObjectOfType(typeof(NortadexSerialController));
+        iSC = FindObjectOfType<NortadexSerialController>();
     }
 	
 	// Update is called once per frame

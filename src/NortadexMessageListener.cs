@@ -113,7 +113,7 @@ public class NortadexMessageListener : MonoBehaviour
     void OnConnectionEvent(bool success)
     {
         //show a connected notification, connection message etc
-        GameObject go = Instantiate(comMessagePrefab, comConsoleContent.transform) as GameObject;
+        GameObject go = Instantiate(comMessagePrefab, comConsoleContent.transform);
 
         if (success)
         {

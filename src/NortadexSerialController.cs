@@ -59,11 +59,7 @@ public class NortadexSerialController : MonoBehaviour
 
     public void SendSerialMessage(string message, int messageType)
     {
-        var port = serialPort;
-        if (port != null)
-        {
-            port.WriteLine(message);
-        }
+        serialPort?.WriteLine(message);
     }
 
     public void startSearchingForIrwinDevices()
