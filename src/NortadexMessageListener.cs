@@ -20,7 +20,7 @@ public class NortadexMessageListener : MonoBehaviour
     public Toggle commaInsteadOfDotToggle;
 
     public string logFileName;
-    private StreamWriter sr;
+    private StreamWriter logWriter;
 
 	// Use this for initialization
 	void Start()
@@ -145,15 +145,15 @@ public class NortadexMessageListener : MonoBehaviour
             return;
         }
       
-        sr = File.CreateText(logFileName);
-        sr.WriteLine("Date;Time;GPS Status;Sat.;Lat;Long;Alt;Mode;CH4;;CO2 %;O2% ;H2S PPM;CO PPM;C2H6-comp %");
+        logWriter = File.CreateText(logFileName);
+        logWriter.WriteLine("Date;Time;GPS Status;Sat.;Lat;Long;Alt;Mode;CH4;;CO2 %;O2% ;H2S PPM;CO PPM;C2H6-comp %");
         isLogging = true;
     }
 
     public void stopLogging()
     {
         isLogging = false;
-        sr.Close();
+        logWriter.Close();
     }
 
     void writeToLog()
@@ -188,7 +188,7 @@ public class NortadexMessageListener : MonoBehaviour
             entry = entry.Replace(".", ",");
         }
        
-        sr.WriteLine(entry);
+        logWriter.WriteLine(entry);
     }
 
     void OnDisable()

@@ -22,7 +22,7 @@ public class NortadexScreenMonitor : MonoBehaviour
     private float miniWindowX = 0.36f;
     private float miniWindowY = 0.36f;
     private float screenMinX = 0.2f;
-    private float screenminY = 0.15f; 
+    private float screenMinY = 0.15f; 
   
     private void Start()
     {
@@ -46,11 +46,11 @@ public class NortadexScreenMonitor : MonoBehaviour
                 iAlwaysOnTop.setScreenPosition(currentWindow, true);
             }
 
-            if (Screen.height < screenminY * Screen.currentResolution.height)
+            if (Screen.height < screenMinY * Screen.currentResolution.height)
             {
                 windowResizeTimer = 0;
                 NortadexAlwaysOnTop.RECT currentWindow = iAlwaysOnTop.getWindowRect();
-                currentWindow.Height = (int)(screenminY * Screen.currentResolution.height);
+                currentWindow.Height = (int)(screenMinY * Screen.currentResolution.height);
 
                 iAlwaysOnTop.setScreenPosition(currentWindow, true);
             }
