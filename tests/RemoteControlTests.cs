@@ -11,9 +11,9 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// A test for each job of ../shared/JOBS.md, then the rules. The detector is a socat pty pair whose program end stands
-// over /dev/ttyS0 in the test host's private mount namespace.
-public class JobTests
+// A test for each feature, then the rules. The detector is a socat pty pair whose program end stands over /dev/ttyS0
+// in the test host's private mount namespace.
+public class RemoteControlTests
 {
     const string Normal = "ABG,2.5,1,1,3.1,1,0.04,1,87,0,0,0,0,0,50,3,52.09,5.12";
     const string Failed = "Connection attempt failed or disconnection detected";
@@ -26,7 +26,7 @@ public class JobTests
     static string received = "";
     static StringWriter output = new StringWriter();
 
-    static JobTests()
+    static RemoteControlTests()
     {
         Console.SetOut(output);
         Click("Settings");
